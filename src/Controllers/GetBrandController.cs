@@ -7,6 +7,7 @@ using System.Web.Http;
 
 namespace SAP_API.Controllers
 {
+    [BasicAuthentication]
     public class GetBrandController : ApiController
     {
         // GET api/<controller>

@@ -1,0 +1,1 @@
+<%@ Application Codebehind="Global.asax.cs" Inherits="SAP_API.WebApiApplication" Language="C#" %>
