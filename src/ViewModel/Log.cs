@@ -41,7 +41,7 @@ namespace SAP_API.ViewModel
                     // The file name has no zero padding and runs month first, so one day gives a
                     // name like "3-7-2024", and each calendar day gets its own file.
                     str_directory = System.DateTime.Now.Month + "-" + System.DateTime.Now.Day + "-" + System.DateTime.Now.Year;
-                    str_filename = logfilepath + "\\" + str_directory + ".log";
+                    str_filename = logfilepath + Path.DirectorySeparatorChar + str_directory + ".log";
 
                     // If the message file already exists then write the log to it, otherwise create and then write.
                     if (File.Exists(str_filename))
@@ -94,7 +94,7 @@ namespace SAP_API.ViewModel
             {
                 // This builds the same date-based name that logmessage uses, so messages and
                 // errors share one file per day.
-                string str_log_file_name = logfilepath + "\\" + DateTime.Now.Month + "-" + DateTime.Now.Day + "-" + DateTime.Now.Year + ".log";
+                string str_log_file_name = logfilepath + Path.DirectorySeparatorChar + DateTime.Now.Month + "-" + DateTime.Now.Day + "-" + DateTime.Now.Year + ".log";
 
                 // If the log file already exists then log to it, otherwise create it and then log to it.
                 if (File.Exists(str_log_file_name))
