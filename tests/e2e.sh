@@ -26,5 +26,36 @@ check "PUT" ' 204' "$(call -u a:b -X PUT -H 'Content-Type: application/json' -d 
 check "DELETE" ' 204' "$(call -u a:b -X DELETE $api/5)"
 check "GET without Authorization" ' 401' "$(call $api)"
 
+# POST stores each row not yet in brand_data; the values are new on every run.
+n=$(date +%s%N)
+list='{"BrandList":[{"Brand":"B1","Variant":"V1","Sku":"S1","Objectid":"O'$n'"},{"Brand":"B2","Variant":null,"Sku":"S2","Objectid":"O'$n'"}]}'
+echoed='{
+  "BrandList": [
+    {
+      "Brand": "B1",
+      "Variant": "V1",
+      "Sku": "S1",
+      "Objectid": "O'$n'"
+    },
+    {
+      "Brand": "B2",
+      "Variant": null,
+      "Sku": "S2",
+      "Objectid": "O'$n'"
+    }
+  ]
+} 201'
+log=src/logs/$(date +%-m-%-d-%Y).log
+rows() { sqlite3 run/brand_data.db "select brand, variant, sku, added_date <> '' from brand_data where objectid = 'O$n' order by brand"; }
+logged() { tail -c +$(( $1 + 1 )) $log | grep -o 'Insert Affected Rows.' | sort -u | tr '\n' ' '; }
+size=$(stat -c %s $log 2>/dev/null || echo 0)
+check "POST two rows echoes the list" "$echoed" "$(call -u a:b -H 'Content-Type: application/json' -d "$list" $api)"
+check "POST stores both rows, null as ''" $'B1|V1|S1|1\nB2||S2|1' "$(rows)"
+check "POST logs the inserts" 'Insert Affected Rows1 ' "$(logged $size)"
+size=$(stat -c %s $log)
+check "POST again echoes the list" "$echoed" "$(call -u a:b -H 'Content-Type: application/json' -d "$list" $api)"
+check "POST again adds no row" $'B1|V1|S1|1\nB2||S2|1' "$(rows)"
+check "POST again logs no insert" 'Insert Affected Rows0 ' "$(logged $size)"
+
 echo "$pass passed, $fail failed"
 [ "$fail" = 0 ]
