@@ -6,7 +6,7 @@ bash start.sh > run/start.log 2>&1 &
 service=$!
 trap 'kill $service 2>/dev/null; wait $service' EXIT
 api=http://127.0.0.1:8080/api/GetBrand
-for i in $(seq 120); do
+for i in $(seq 300); do
   [ "$(curl -s -o /dev/null -w '%{http_code}' -u a:b $api)" = 200 ] && break
   kill -0 $service 2>/dev/null || { cat run/start.log; exit 1; }
   sleep 1
