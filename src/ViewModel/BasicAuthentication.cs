@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Net;
 using System.Net.Http;
 using System.Text;
@@ -19,10 +20,21 @@ namespace SAP_API.ViewModel
             else
             {
                 string authenticationToken = actionContext.Request.Headers.Authorization.Parameter;
-                string decodedAuthenticationToken = Encoding.UTF8.GetString(Convert.FromBase64String(authenticationToken));
-                string[] usernamePasswordArray = decodedAuthenticationToken.Split(':');
-                string username = usernamePasswordArray[0];
-                string password = usernamePasswordArray[1];
+                try
+                {
+                    string decodedAuthenticationToken = Encoding.UTF8.GetString(Convert.FromBase64String(authenticationToken));
+                    string[] usernamePasswordArray = decodedAuthenticationToken.Split(new[] { ':' }, 2);
+                    string username = usernamePasswordArray[0];
+                    string password = usernamePasswordArray[1];
+                    if (username != ConfigurationManager.AppSettings["ApiUsername"] || password != ConfigurationManager.AppSettings["ApiPassword"])
+                    {
+                        actionContext.Response = actionContext.Request.CreateResponse(HttpStatusCode.Unauthorized);
+                    }
+                }
+                catch (Exception ex) when (ex is ArgumentNullException || ex is FormatException || ex is IndexOutOfRangeException)
+                {
+                    actionContext.Response = actionContext.Request.CreateResponse(HttpStatusCode.Unauthorized);
+                }
             }
         }
     }
