@@ -18,6 +18,10 @@ namespace SAP_API.ViewModel
         /// of Log then fails.
         /// </summary>
         private static bool debug_flag = Convert.ToBoolean(System.Configuration.ConfigurationManager.AppSettings.Get("debug").ToString());
+        /// <summary>
+        /// Requests log at the same time, so one writer at a time opens the day's shared file.
+        /// </summary>
+        private static readonly object obj_file_lock = new object();
 
         public Log()
         {
@@ -44,6 +48,7 @@ namespace SAP_API.ViewModel
                     str_filename = logfilepath + Path.DirectorySeparatorChar + str_directory + ".log";
 
                     // If the message file already exists then write the log to it, otherwise create and then write.
+                    lock (obj_file_lock)
                     if (File.Exists(str_filename))
                     {
                         // Opening in append mode keeps the entries already written that day.
@@ -97,6 +102,7 @@ namespace SAP_API.ViewModel
                 string str_log_file_name = logfilepath + Path.DirectorySeparatorChar + DateTime.Now.Month + "-" + DateTime.Now.Day + "-" + DateTime.Now.Year + ".log";
 
                 // If the log file already exists then log to it, otherwise create it and then log to it.
+                lock (obj_file_lock)
                 if (File.Exists(str_log_file_name))
                 {
                     StreamWriter sw_file = new StreamWriter(str_log_file_name, true);
