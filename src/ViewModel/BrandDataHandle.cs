@@ -7,6 +7,9 @@ namespace SAP_API.ViewModel
 {
     public class BrandDataHandle
     {
+        // One row at a time is checked and inserted, so two posts of the same row insert it once.
+        private static readonly object _obj_brand_lock = new object();
+
         public string connection()
         {
             string _str_ConnectionStr = System.Configuration.ConfigurationManager.AppSettings["ConnectionString"].ToString();
@@ -18,6 +21,7 @@ namespace SAP_API.ViewModel
             int iReportAdd = 0;
             string _str_con1 = connection();
             Log.logmessage("AddBrndadata");
+            lock (_obj_brand_lock)
             using (SqlConnection con = new SqlConnection(_str_con1))
             {
                 Log.logmessage("Before Checking Brand Method");
