@@ -26,6 +26,10 @@ namespace SAP_API.Controllers
         [HttpPost]
         public HttpResponseMessage Post([FromBody]GetBrandList BrandDetails)
         {
+            if (BrandDetails == null || BrandDetails.BrandList == null)
+            {
+                return Request.CreateResponse(HttpStatusCode.BadRequest);
+            }
             List<GetBrandData> ModelLst = new List<GetBrandData>();
             ModelLst = BrandDetails.BrandList;
             BrandDataHandle ModelHandle = new BrandDataHandle();
