@@ -30,13 +30,11 @@ namespace SAP_API.Controllers
             {
                 return Request.CreateResponse(HttpStatusCode.BadRequest);
             }
-            List<GetBrandData> ModelLst = new List<GetBrandData>();
-            ModelLst = BrandDetails.BrandList;
+            List<GetBrandData> ModelLst = BrandDetails.BrandList;
             BrandDataHandle ModelHandle = new BrandDataHandle();
             for (int i = 0; i < ModelLst.Count; i++) 
             {
-                GetBrandData Model = new GetBrandData();
-                Model = ModelLst[i];
+                GetBrandData Model = ModelLst[i];
                 ModelHandle.AddBrandData(Model);
             }
             
