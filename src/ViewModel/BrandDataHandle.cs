@@ -33,10 +33,10 @@ namespace SAP_API.ViewModel
                     string _str_insert_sql = "insert into brand_data (brand,variant,sku,objectid,added_date) values ( @brand,@variant,@sku,@objectid,@added_date)";
                     Log.logmessage("Insert Sql Query" + _str_insert_sql);
                     SqlCommand insertCommand = new SqlCommand(_str_insert_sql, con);
-                    insertCommand.Parameters.AddWithValue("@brand", (object)BrandDetails.Brand ?? string.Empty);
-                    insertCommand.Parameters.AddWithValue("@variant", (object)BrandDetails.Variant ?? string.Empty);
-                    insertCommand.Parameters.AddWithValue("@sku", (object)BrandDetails.Sku ?? string.Empty);
-                    insertCommand.Parameters.AddWithValue("@objectid", (object)BrandDetails.Objectid ?? string.Empty);
+                    insertCommand.Parameters.AddWithValue("@brand", BrandDetails.Brand ?? string.Empty);
+                    insertCommand.Parameters.AddWithValue("@variant", BrandDetails.Variant ?? string.Empty);
+                    insertCommand.Parameters.AddWithValue("@sku", BrandDetails.Sku ?? string.Empty);
+                    insertCommand.Parameters.AddWithValue("@objectid", BrandDetails.Objectid ?? string.Empty);
                     insertCommand.Parameters.AddWithValue("@added_date", DateTime.Now);
 
                     con.Open();
@@ -60,14 +60,13 @@ namespace SAP_API.ViewModel
             Log.logmessage("CheckExistingBrand");
             using (SqlConnection con1 = new SqlConnection(_str_con1))
             {
-                string _str_Select_Sql = "";
-                _str_Select_Sql = "select count(brand) from brand_data with(nolock) where brand =@brand and variant = @variant and sku =@sku and objectid = @objectid";
+                string _str_Select_Sql = "select count(brand) from brand_data with(nolock) where brand =@brand and variant = @variant and sku =@sku and objectid = @objectid";
                 Log.logmessage("Dev_Select_Str_sql" + _str_Select_Sql);
                 SqlCommand cmd = new SqlCommand(_str_Select_Sql, con1);
-                cmd.Parameters.AddWithValue("@brand", (object)BrandData.Brand ?? string.Empty);
-                cmd.Parameters.AddWithValue("@variant", (object)BrandData.Variant ?? string.Empty);
-                cmd.Parameters.AddWithValue("@sku", (object)BrandData.Sku ?? string.Empty);
-                cmd.Parameters.AddWithValue("@objectid", (object)BrandData.Objectid ?? string.Empty);
+                cmd.Parameters.AddWithValue("@brand", BrandData.Brand ?? string.Empty);
+                cmd.Parameters.AddWithValue("@variant", BrandData.Variant ?? string.Empty);
+                cmd.Parameters.AddWithValue("@sku", BrandData.Sku ?? string.Empty);
+                cmd.Parameters.AddWithValue("@objectid", BrandData.Objectid ?? string.Empty);
                 con1.Open();
                 int ivalue = (int)cmd.ExecuteScalar();
                 con1.Close();
