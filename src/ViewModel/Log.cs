@@ -35,7 +35,7 @@ namespace SAP_API.ViewModel
         {
 
             string str_filename = "";
-            string str_directory = "";
+            string str_date = "";
 
 
             try
@@ -44,8 +44,8 @@ namespace SAP_API.ViewModel
                 {
                     // The file name has no zero padding and runs month first, so one day gives a
                     // name like "3-7-2024", and each calendar day gets its own file.
-                    str_directory = System.DateTime.Now.Month + "-" + System.DateTime.Now.Day + "-" + System.DateTime.Now.Year;
-                    str_filename = logfilepath + Path.DirectorySeparatorChar + str_directory + ".log";
+                    str_date = System.DateTime.Now.Month + "-" + System.DateTime.Now.Day + "-" + System.DateTime.Now.Year;
+                    str_filename = logfilepath + Path.DirectorySeparatorChar + str_date + ".log";
 
                     // If the message file already exists then write the log to it, otherwise create and then write.
                     lock (obj_file_lock)
